@@ -1,7 +1,8 @@
 /*
  * Plugin entry point. On load it hands the logger to L, applies every Harmony patch in this
- * assembly, registers the built-in syringe property types by name, and registers the network event
- * that plays a self-destruct effect sent by another player.
+ * assembly, registers the built-in syringe property types by name, registers the network event
+ * that plays a self-destruct effect sent by another player, and clears the tracked syringe uses
+ * on level cleanup.
  */
 using BepInEx;
 using BepInEx.Logging;
@@ -42,7 +43,7 @@ namespace ExtraSyringeCustomization
 
             // Register Net Events
 
-            GTFO.API.NetworkAPI.RegisterEvent<Packets.SelfDestruct>("Syringe-Self-Destruct", (_, p) => 
+            GTFO.API.NetworkAPI.RegisterEvent<Packets.SelfDestruct>(Packets.SelfDestruct.EventName, (_, p) => 
             {
                 // The packet's player ID is looked up, and the effect plays on that player's agent
                 // only if the player is found; the sender argument is ignored.
@@ -51,6 +52,8 @@ namespace ExtraSyringeCustomization
                     SyringeSelfDestructProperty.DoExplodeEffect(player.PlayerAgent.Cast<Player.PlayerAgent>());
                 }
             });
+
+            GTFO.API.LevelAPI.OnLevelCleanup += ExtraSyringeHandler.ClearSyringeList;
         }
     }
 }

@@ -39,6 +39,11 @@ namespace ExtraSyringeCustomization.Registries
             L.Debug($"Added syringe with id '{id}' (ItemDataBlock - {GameDataBlockBase<ItemDataBlock>.GetBlock(id).name})");
         }
 
+        protected override void OnRegisterFailed(CustomSyringeDefinition entry, string failReason)
+        {
+            L.Warn($"Failed to add syringe with id '{entry.SyringeID}': {failReason}");
+        }
+
         /// <summary>
         /// Example: 42 becomes "SYRINGE_42".
         /// </summary>

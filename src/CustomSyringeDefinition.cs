@@ -60,10 +60,10 @@ namespace ExtraSyringeCustomization
                 var property = syringeProperties[index];
                 batch.Add(property);
 
-                // Properties are collected until the current one has
-                // IsRelativeToPreviousProperties set or is the last; then the collected batch
-                // runs. Example: A and B unset, C set, then D gives the batches A+B+C and then D.
-                if (index + 1 < propertyCount && !syringeProperties[index].Timing.IsRelativeToPreviousProperties)
+                // Properties are collected until the next one has IsRelativeToPreviousProperties
+                // set or the current one is the last; then the collected batch runs. Example: A
+                // and B unset, C set, then D unset gives the batches A+B and then C+D.
+                if (index + 1 < propertyCount && !syringeProperties[index + 1].Timing.IsRelativeToPreviousProperties)
                 {
                     index++;
                     continue;

@@ -30,7 +30,6 @@ namespace ExtraSyringeCustomization.Tests
         [InlineData("MovementMultiplier", """{ "Multiplier": { "Min": 1.5, "Max": 1.5 }, "Time": { "Min": 5, "Max": 5 } }""", "speed x1.5 ")]
         [InlineData("DOT", """{ "Duration": 1, "Interval": 0.5, "Amount": { "Min": 0.04, "Max": 0.04 } }""", "health 10.5/25 ")]
         [InlineData("ROT", """{ "Duration": 1, "Interval": 0.5, "Amount": { "Min": 0.04, "Max": 0.04 } }""", "health 14.5/25 ")]
-        [InlineData("SelfDestruct", """{ "Damage": { "Min": 0.1, "Max": 0.1 } }""", "health 10/25 ")]
         public void EachBuiltInPropertyChangesThePlayer(string name, string data, string expected)
         {
             DefineProperty(name, data);
@@ -72,12 +71,12 @@ namespace ExtraSyringeCustomization.Tests
         }
 
         [Fact]
-        public void SelfDestructPlaysTheEffectAndSendsThePacketWithThePlayersID()
+        public void SelfDestructPlaysTheEffectDamagesAndSendsThePacketWithThePlayersID()
         {
-            DefineProperty("SelfDestruct", """{ "Damage": { "Min": 0, "Max": 0 } }""");
+            DefineProperty("SelfDestruct", """{ "Damage": { "Min": 0.1, "Max": 0.1 } }""");
             NetworkAPI.Sent.Clear();
 
-            Run("use 101", "wait 0.5");
+            Assert.Contains("health 10/25 ", Run("use 101", "wait 0.5", "state"));
             Assert.Equal(AK.EVENTS.EXPLOSION, Local.Sound.Posted.Single());
             var (name, payload) = Assert.Single(NetworkAPI.Sent);
             Assert.Equal(("Syringe-Self-Destruct", 1ul), (name, BitConverter.ToUInt64(payload)));

@@ -14,31 +14,26 @@ namespace BepInEx
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class BepInPlugin : Attribute
     {
-        public string GUID { get; }
+        /// <summary>
+        /// The log source is named after it.
+        /// </summary>
         public string Name { get; }
-        public string Version { get; }
 
         public BepInPlugin(string guid, string name, string version)
         {
-            GUID = guid;
             Name = name;
-            Version = version;
         }
     }
 
+    /// <summary>
+    /// The host loads one plug-in with its dependencies in place, so nothing reads this.
+    /// </summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class BepInDependency : Attribute
     {
-        public enum DependencyFlags { HardDependency = 1, SoftDependency = 2 }
+        public enum DependencyFlags { HardDependency = 1 }
 
-        public string DependencyGUID { get; }
-        public DependencyFlags Flags { get; }
-
-        public BepInDependency(string guid, DependencyFlags flags = DependencyFlags.HardDependency)
-        {
-            DependencyGUID = guid;
-            Flags = flags;
-        }
+        public BepInDependency(string guid, DependencyFlags flags) { }
     }
 
     public static class Paths

@@ -15,7 +15,7 @@ using UnityEngine;
 
 public enum eGameStateName { Lobby, InLevel }
 
-public enum InventorySlot { None, Consumable }
+public enum InventorySlot { Consumable }
 
 public static class GameStateManager
 {

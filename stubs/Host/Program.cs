@@ -83,8 +83,11 @@ namespace Host
                 case ["state"]:
                     return State();
                 case ["receive-selfdestruct", var playerID]:
-                    NetworkAPI.ReceiveEvent("Syringe-Self-Destruct", ulong.Parse(playerID), BitConverter.GetBytes(ulong.Parse(playerID)));
+                {
+                    var sender = ulong.Parse(playerID);
+                    NetworkAPI.ReceiveEvent("Syringe-Self-Destruct", sender, BitConverter.GetBytes(sender));
                     return "";
+                }
                 case ["leave"]:
                     GameStateManager.ChangeState(eGameStateName.Lobby);
                     return "";

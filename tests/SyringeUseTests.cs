@@ -64,6 +64,24 @@ namespace ExtraSyringeCustomization.Tests
         }
 
         [Fact]
+        public void AUseThatFinishesBeforeAnOlderOneLeavesTheOlderOneToBeStopped()
+        {
+            RecordingProperty.Runs.Clear();
+            var record = Record("R", 2, delay: 8);
+            Define(new CustomSyringeDefinition { SyringeID = 101, StackLimit = 2, AllowAtLimit = true, Properties = { record } });
+
+            // Two draws of a random delay: the first use waits 8 s, the second none and ends first.
+            Run("use 101", "wait 1.1");
+            record.Timing.Delay.HasDelay = false;
+            Run("use 101", "wait 2.5");
+            Assert.Single(RecordingProperty.Runs);
+
+            // At the limit the fourth use stops the first, which is still waiting, not the finished second.
+            Run("use 101", "wait 1.1", "use 101", "wait 10");
+            Assert.Equal(3, RecordingProperty.Runs.Count);
+        }
+
+        [Fact]
         public void PuttingTheSyringeAwayConsumesTheUseOnlyAfterInjection()
         {
             Define(new CustomSyringeDefinition { SyringeID = 101, Properties = { Heal(0.1) } });

@@ -1,6 +1,6 @@
 /*
  * Tracks one running syringe use for stack limits. Constructing it with a queue enqueues it,
- * setting IsActive to false stops its property sequences, and OnDone removes a queue entry when
+ * setting IsActive to false stops its property sequences, and OnDone removes it from the queue when
  * the sequence finishes.
  */
 using System.Collections.Generic;
@@ -38,11 +38,15 @@ namespace ExtraSyringeCustomization.Properties
         {
             // Skipped when inactive, because an evicted entry was already dequeued by
             // ExtraSyringeHandler.
-            if (IsActive)
+            if (IsActive && _parent != null)
             {
-                // TryDequeue removes the head of the queue, which is the oldest running entry and
-                // not necessarily this one; on an empty queue it does nothing.
-                _parent?.TryDequeue(out _);
+                // A newer use can finish before an older one, so this entry is taken out wherever
+                // it stands, and the others keep their order.
+                for (int i = _parent.Count; i > 0; i--)
+                {
+                    var other = _parent.Dequeue();
+                    if (other != this) _parent.Enqueue(other);
+                }
             }
         }
     }

@@ -357,6 +357,9 @@ namespace ExtraSyringeCustomization
                 else
                 {
                     L.Debug("Custom Syringe was null!");
+                    // The game's own step ends the coroutine at CLEANUP, so the wrapper leaves the
+                    // map there, as a custom one does.
+                    if (m_state == SyringeState.CLEANUP) RemoveFromWrappers();
                 }
 
                 return true;

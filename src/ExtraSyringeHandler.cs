@@ -296,8 +296,7 @@ namespace ExtraSyringeCustomization
             public bool OnMoveNext(ref bool result)
             {
                 m_state++;
-                var instance = m_instance;
-                L.Debug($"MoveNext Syringe ({instance.ItemDataBlock.persistentID}) {m_state}");
+                L.Debug($"MoveNext Syringe ({m_instance.ItemDataBlock.persistentID}) {m_state}");
 
                 if (m_syringe != null)
                 {
@@ -310,7 +309,7 @@ namespace ExtraSyringeCustomization
                             }
                         case SyringeState.INJECT:
                             {
-                                instance.Owner.FPItemHolder.ItemHiddenTrigger = true;
+                                m_instance.Owner.FPItemHolder.ItemHiddenTrigger = true;
 
                                 if (m_syringe.StackLimit > 0)
                                 {
@@ -329,12 +328,12 @@ namespace ExtraSyringeCustomization
                                         entry.IsActive = false;
                                     }
 
-                                    Current.StartCoroutine(m_syringe.ActivateSequence(instance.Owner, m_random, new(queue)));
+                                    Current.StartCoroutine(m_syringe.ActivateSequence(m_instance.Owner, m_random, new(queue)));
                                 }
                                 else
                                 {
                                     // Without a limit the entry has no queue and is never counted.
-                                    Current.StartCoroutine(m_syringe.ActivateSequence(instance.Owner, m_random, new()));
+                                    Current.StartCoroutine(m_syringe.ActivateSequence(m_instance.Owner, m_random, new()));
                                 }
 
                                 // The game coroutine yields this wait before the CLEANUP step;
